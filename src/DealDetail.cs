@@ -56,6 +56,8 @@ public class DealDetail : MonoBehaviour
             DiscountTags[i].GetComponentInChildren<Text>().text = dealCard.DiscountTags[i].GetComponentInChildren<Text>().text;
             DiscountTags[i].SetActive(dealCard.DiscountTags[i].activeSelf);
         }
+
+        if (GlobalVariable.UserData != null) StartCoroutine(UsableChecking());
     }
 
     /// <summary>

@@ -33,10 +33,9 @@ public class EventManager : MonoBehaviour
     /// </summary>
     int index;
     /// <summary>
-    /// Textures are added in load order, not by index, so listEventTexture[index] only matches the
-    /// event when events were first viewed in order.
+    /// Cropped textures kept by event index.
     /// </summary>
-    List<Texture2D> listEventTexture = new List<Texture2D>();
+    Dictionary<int, Texture2D> listEventTexture = new Dictionary<int, Texture2D>();
 
     void Start()
     {
@@ -130,7 +129,7 @@ public class EventManager : MonoBehaviour
         Content.text    = EventDatas[index]["NoiDungSK"] == null ? string.Empty : EventDatas[index]["NoiDungSK"].ToString();
 
         if (GlobalVariable.UserData != null) StartCoroutine(UsableChecking());
-        // An out-of-range cache lookup falls through to loading the image, dimmed to half alpha
+        // An index not in the cache falls through to loading the image, dimmed to half alpha
         // until it arrives.
         try
         {
@@ -161,7 +160,7 @@ public class EventManager : MonoBehaviour
                 // A cached image loads at once, so the alpha is raised to full immediately instead
                 // of faded.
                 Image.color += new Color(0, 0, 0, 1);
-                listEventTexture.Add(img);
+                listEventTexture[index] = img;
             }
         }
         else if (EventDatas[index]["HinhAnhSK"] != null)
@@ -176,7 +175,7 @@ public class EventManager : MonoBehaviour
                 // read back.
                 System.IO.File.WriteAllBytes(FilePath, imageLoader.texture.EncodeToJPG());
                 Image.texture = img;
-                listEventTexture.Add(img);
+                listEventTexture[index] = img;
 
                 // Fades in over about one second, since alpha rises by deltaTime each frame.
                 while (Image.color.a < 1)

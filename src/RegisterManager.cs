@@ -164,7 +164,10 @@ public class RegisterManager : MonoBehaviour
     {
         DialogProgress dialog = DialogManager.ShowProgressCircular("\n" + MsgManager.getAlertMSG("#authorizing"), null, null, false);
 
-        WWW loginChecker = new WWW(String.Format(WebServiceURL.checkLoginFbURL, UserID, Name));
+        WWWForm form = new WWWForm();
+        form.AddField("idface", UserID);
+        form.AddField("nickface", Name);
+        WWW loginChecker = new WWW(WebServiceURL.checkLoginFbURL, form);
         yield return loginChecker;
         if (loginChecker.text.Contains("pass")) //Fb login successfully completed
         {

@@ -9,11 +9,11 @@ public static class WebServiceURL {
 	/// This field must therefore stay above them; if moved below, they would hold the script name
 	/// alone.
 	/// </summary>
-	private static string _webSiteURL = "https://members.example/mobile/app-service/";
+	private static string _webSiteURL = (System.Environment.GetEnvironmentVariable("MEMBERS_HOST") ?? "https://members.example/") + "mobile/app-service/";
 	/// <summary>
 	/// Image paths from the server, such as a card's LogoTron value, are appended to this.
 	/// </summary>
-	private static string _ImageSourceURL = "https://members.example/";
+	private static string _ImageSourceURL = System.Environment.GetEnvironmentVariable("MEMBERS_HOST") ?? "https://members.example/";
 	private static string _registerURL 						= websiteURL + "dangkytaikhoan.php";
 	private static string _checkLoginURL 					= websiteURL + "checklogin.php";
 	private static string _checkLoginFbURL 					= websiteURL + "checklogin.php";

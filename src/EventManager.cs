@@ -201,7 +201,7 @@ public class EventManager : MonoBehaviour
 
         if (change > 0)
         {
-            H -= (int)(H * change / 100f);
+            H -= (int)(W * change / 100f);
             // Rows are trimmed from the top, since GetPixels counts y from the bottom.
             offY = src.height - H;
         }

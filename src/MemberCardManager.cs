@@ -119,6 +119,7 @@ public class MemberCardManager : MonoBehaviour {
     {
         yield return manager.LoadData();
         yield return LoadList(manager.Datas);
+        currentClub = manager.ClubID;
     }
 
     /// <summary>

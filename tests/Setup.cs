@@ -72,6 +72,14 @@ static class Session
 
     public static int Children(string path) { return Commands.Find(path).transform.childCount; }
 
+    /// <summary>The named text of each card under a list's content, in order.</summary>
+    public static string[] Names(string content, string child = "Name")
+    {
+        return Enumerable.Range(0, Children(content)).Select(i => Text(content + "/" + i + "/" + child)).ToArray();
+    }
+
+    public static UnityEngine.Texture2D Picture(string path) { return Commands.Find(path).GetComponent<RawImage>().texture; }
+
     /// <summary>The newest alert's text, or null.</summary>
     public static string Alert
     {

@@ -105,13 +105,14 @@ namespace EngineHost
             return true;
         }
 
-        /// <summary>Runs frames until nothing has waited on the network, nor a scene load, for quietSeconds of game time.</summary>
+        /// <summary>Runs frames until no request has been started or waited on, nor a scene load, for quietSeconds of game time.</summary>
         public static bool RunUntilIdle(float quietSeconds = 3, double seconds = 30)
         {
-            int quiet = 0;
+            int quiet = 0, created = WWW.Created;
             return RunUntil(() =>
             {
-                quiet = WWW.Pending > 0 || sceneToLoad != null ? 0 : quiet + 1;
+                quiet = WWW.Pending > 0 || WWW.Created != created || sceneToLoad != null ? 0 : quiet + 1;
+                created = WWW.Created;
                 return quiet * DeltaTime > quietSeconds;
             }, seconds);
         }

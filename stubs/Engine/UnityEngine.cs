@@ -306,6 +306,7 @@ namespace UnityEngine
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
         static int pending;
         internal static int Pending { get { return Volatile.Read(ref pending); } }
+        internal static int Created { get; private set; }
 
         readonly Task task;
         byte[] body = new byte[0];
@@ -316,6 +317,7 @@ namespace UnityEngine
         public WWW(string url, WWWForm form)
         {
             Interlocked.Increment(ref pending);
+            Created++;
             task = Fetch(url, form);
         }
 

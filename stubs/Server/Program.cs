@@ -140,12 +140,7 @@ public class MembersService
             if (request.HasEntityBody)
             {
                 using var reader = new StreamReader(request.InputStream, Encoding.UTF8);
-                string body = reader.ReadToEnd();
-                string contentType = request.ContentType ?? "";
-                if (contentType.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
-                    Log($"  note: multipart body not read (expected application/x-www-form-urlencoded)");
-                else
-                    foreach (var pair in ParseForm(body)) fields[pair.Key] = pair.Value;
+                foreach (var pair in ParseForm(reader.ReadToEnd())) fields[pair.Key] = pair.Value;
             }
             Log($"{request.HttpMethod} {path} {FieldsText(fields)}");
 
@@ -160,12 +155,11 @@ public class MembersService
                     Send(response, 200, answer.StartsWith('[') ? "application/json; charset=utf-8" : "text/html; charset=utf-8",
                         Encoding.UTF8.GetBytes(answer));
             }
-            else if (path.StartsWith("/images/", StringComparison.Ordinal) && (request.HttpMethod == "GET" || request.HttpMethod == "HEAD"))
+            else if (path.StartsWith("/images/", StringComparison.Ordinal))
             {
                 string file = Path.GetFullPath(Path.Combine(imageRoot, path.Substring("/images/".Length)));
                 if (file.StartsWith(imageRoot + Path.DirectorySeparatorChar, StringComparison.Ordinal) && File.Exists(file))
-                    Send(response, 200, file.EndsWith(".png", StringComparison.OrdinalIgnoreCase) ? "image/png" : "application/octet-stream",
-                        request.HttpMethod == "HEAD" ? Array.Empty<byte>() : File.ReadAllBytes(file));
+                    Send(response, 200, "image/png", File.ReadAllBytes(file));
                 else
                     NotFound(response, path);
             }

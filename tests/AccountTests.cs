@@ -9,8 +9,6 @@ public class AccountTests
     const string Login = "Canvas/Main/LoginScreen";
     const string Register = "Canvas/Main/RegisterScreen";
 
-    static Texture2D HeaderPicture { get { return Commands.Find("Canvas/Nav/Header/Picture").GetComponent<RawImage>().texture; } }
-
     [Fact]
     public void SignInKeepsTheMemberShowsThemInTheNavDrawerAndGoesToTheDeals()
     {
@@ -19,7 +17,7 @@ public class AccountTests
 
         Assert.Equal("Minh", Session.Text("Canvas/Nav/Header/Name"));
         Assert.Equal("Thành viên", Session.Text("Canvas/Nav/Header/Subtitle"));
-        Assert.Equal(600, HeaderPicture.width);
+        Assert.Equal(600, Session.Picture("Canvas/Nav/Header/Picture").width);
         Assert.True(Session.Active("Canvas/Main/DealScreen"));
         Assert.Contains("\"IDACC\":\"1\"", PlayerPrefs.GetString("UserData", string.Empty));
     }

@@ -21,15 +21,17 @@ namespace MaterialUI
     {
         readonly Stack<GameObject> history = new Stack<GameObject>();
 
-        GameObject Current
+        IEnumerable<GameObject> Screens
         {
-            get { return Enumerable.Range(0, transform.childCount).Select(i => transform.GetChild(i).gameObject).FirstOrDefault(s => s.activeSelf); }
+            get { return Enumerable.Range(0, transform.childCount).Select(i => transform.GetChild(i).gameObject); }
         }
+
+        GameObject Current { get { return Screens.FirstOrDefault(s => s.activeSelf); } }
 
         public void Transition(string screenName)
         {
             var current = Current;
-            var target = Enumerable.Range(0, transform.childCount).Select(i => transform.GetChild(i).gameObject).FirstOrDefault(s => s.name == screenName);
+            var target = Screens.FirstOrDefault(s => s.name == screenName);
             if (target == null || target == current) return;
             target.SetActive(true);
             if (current == null) return;

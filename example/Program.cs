@@ -30,6 +30,7 @@ public static class Program
             if (line == "quit") break;
             var output = Commands.Run(line);
             if (output.Length > 0) Console.WriteLine(output);
+            if (Host.Recorded.Contains("Quit")) break;
         }
     }
 }

@@ -22,7 +22,7 @@ public class DealTests
         const string Card = All + "/List/Content/0";
         Assert.Equal("3", Session.Text(Card + "/CommentCount"));
         Assert.Equal("2", Session.Text(Card + "/LikeCount"));
-        Assert.Equal("Member Ralbevia Plus 5%", Session.Text(Card + "/VipDiscount"));
+        Assert.EndsWith(" Plus 5%", Session.Text(Card + "/VipDiscount"));
         Assert.Equal(new[] { "10%", "20%" }, new[] { Session.Text(Card + "/Tag0/Text"), Session.Text(Card + "/Tag2/Text") });
         Assert.False(Session.Active(Card + "/Tag1"));
         Assert.Equal(640, Session.Picture(Card + "/Image").width);

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 public class RestartTests
@@ -21,12 +22,13 @@ public class RestartTests
             process.StandardInput.Close();
             string output = process.StandardOutput.ReadToEnd();
             Assert.True(process.WaitForExit(60000));
+            Assert.Equal(0, process.ExitCode);
             return output;
         }
     }
 
     [Fact]
-    public void SignInAndLanguageSurviveARestart()
+    public void SignInAndLanguageSurviveARestartAndExitEndsTheApp()
     {
         Session.Begin();
         string dataPath = Path.Combine(Path.GetTempPath(), "members-restart-" + Guid.NewGuid().ToString("N")) + "/";
@@ -38,10 +40,11 @@ public class RestartTests
             "call Canvas/Nav ChangeLanguageClick en",
             "quit\n"));
 
-        string second = StartExample(dataPath, "show Canvas/Nav\nquit\n");
+        string second = StartExample(dataPath, "show Canvas/Nav\ncall Canvas/Nav ExitClick\nshow Canvas/Nav\n");
 
         Assert.Contains("Name: \"Minh\"", second);
         Assert.Contains("Label: \"DEAL\"", second);
         Assert.Contains("English: (o)", second);
+        Assert.Single(second.Split("> show").Skip(1));
     }
 }

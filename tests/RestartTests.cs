@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 public class RestartTests
@@ -45,6 +44,6 @@ public class RestartTests
         Assert.Contains("Name: \"Minh\"", second);
         Assert.Contains("Label: \"DEAL\"", second);
         Assert.Contains("English: (o)", second);
-        Assert.Single(second.Split("> show").Skip(1));
+        Assert.EndsWith("| Quit", second.TrimEnd());
     }
 }

@@ -42,6 +42,11 @@ public class ClubCardManager : MonoBehaviour
 
         WWW DatasDownloader = new WWW(WebServiceURL.clubListURL);
         yield return DatasDownloader;
+        if (!string.IsNullOrEmpty(DatasDownloader.error))
+        {
+            dialog.Hide();
+            yield break;
+        }
 
         JsonData Datas = JsonMapper.ToObject(DatasDownloader.text);
 

@@ -63,7 +63,7 @@ public class DealCard : MonoBehaviour
     IEnumerator ContentFrameFunc()
     {
         bool isLogoLoaded = false;
-        string LogoPath = Application.persistentDataPath + this.Data["LogoTron"].ToString().Replace(@"/", @"_");
+        string LogoPath = Application.persistentDataPath + "/" + (this.Data["LogoTron"] == null ? string.Empty : this.Data["LogoTron"].ToString()).Replace(@"/", @"_");
         if (!isLogoLoaded)
         {
             if (System.IO.File.Exists(LogoPath))
@@ -87,8 +87,9 @@ public class DealCard : MonoBehaviour
                 yield return logoDownloader;
                 if (logoDownloader.size > 0)
                 {
-                    this.Logo.texture = logoDownloader.texture;
-                    System.IO.File.WriteAllBytes(LogoPath, logoDownloader.texture.EncodeToJPG());
+                    Texture2D logo = logoDownloader.texture;
+                    this.Logo.texture = logo;
+                    System.IO.File.WriteAllBytes(LogoPath, logo.EncodeToJPG());
                     isLogoLoaded = true;
                 }
                 else
@@ -98,7 +99,7 @@ public class DealCard : MonoBehaviour
             }
         }
         bool isImageLoaded = false;
-        string ImagePath = Application.persistentDataPath + this.Data["HinhAnh"].ToString().Replace(@"/", @"_");
+        string ImagePath = Application.persistentDataPath + "/" + (this.Data["HinhAnh"] == null ? string.Empty : this.Data["HinhAnh"].ToString()).Replace(@"/", @"_");
         if (!isImageLoaded)
         {
             if (System.IO.File.Exists(ImagePath))
@@ -123,8 +124,9 @@ public class DealCard : MonoBehaviour
                 yield return ImageDownloader;
                 if (ImageDownloader.size > 0)
                 {
-                    this.Image.texture = ImageDownloader.texture;
-                    System.IO.File.WriteAllBytes(ImagePath, ImageDownloader.texture.EncodeToJPG());
+                    Texture2D image = ImageDownloader.texture;
+                    this.Image.texture = image;
+                    System.IO.File.WriteAllBytes(ImagePath, image.EncodeToJPG());
                     while (this.Image.color.a < 1)
                     {
                         this.Image.color += new Color(0, 0, 0, Time.deltaTime);

@@ -124,6 +124,11 @@ public class DealCardManager : MonoBehaviour
         form.AddField("soluong", 15);
         WWW DatasDownloader = new WWW(WebServiceURL.dealCardURL, form);
         yield return DatasDownloader;
+        if (!string.IsNullOrEmpty(DatasDownloader.error))
+        {
+            dialog.Hide();
+            yield break;
+        }
         JsonData Datas = JsonMapper.ToObject(DatasDownloader.text);
         yield return Datas;
         int size = Datas.Count;
@@ -161,6 +166,8 @@ public class DealCardManager : MonoBehaviour
             Destroy(obj);
         }
         list.Clear();
+        Index = 0;
+        LastIndex = 0;
 
         yield return LoadList();
         isReloading = false;

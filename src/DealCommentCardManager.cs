@@ -81,6 +81,11 @@ public class DealCommentCardManager : MonoBehaviour
         form.AddField("iduudai", ((DealCard)ObjectHolder.Object).Data["IDUuDai"].ToString());
         WWW DatasDownloader = new WWW(WebServiceURL.viewCommentURL, form);
         yield return DatasDownloader;
+        if (!string.IsNullOrEmpty(DatasDownloader.error))
+        {
+            dialog.Hide();
+            yield break;
+        }
         JsonData Datas = JsonMapper.ToObject(DatasDownloader.text);
         int size = Datas.Count;
         Debug.Log(size);
@@ -102,6 +107,9 @@ public class DealCommentCardManager : MonoBehaviour
             Destroy(obj);
         }
         list.Clear();
+        listSize = 0;
+        Index = 0;
+        LastIndex = 0;
     }
     //-------------------------------
     private IEnumerator CreateCard(JsonData Data, Transform parent)

@@ -131,9 +131,9 @@ public class DealDetail : MonoBehaviour
             WWW UseDealProcessor = new WWW(WebServiceURL.registerDealURL, form);
             yield return UseDealProcessor;
 
-            // Here "-1" means the claim was refused as already used; anything else counts as
+            // Here a failed request or "-1" means the claim was refused; anything else counts as
             // success and disables the button.
-            if (UseDealProcessor.text.Contains("-1"))
+            if (!string.IsNullOrEmpty(UseDealProcessor.error) || UseDealProcessor.text.Contains("-1"))
             {
                 DialogManager.ShowAlert("\n" + MsgManager.getAlertMSG("#deal_used"), null, "<color=#009688>OK</color>");
             }

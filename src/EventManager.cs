@@ -89,8 +89,9 @@ public class EventManager : MonoBehaviour
             WWW EventRegisterProcessor = new WWW(WebServiceURL.registerEventURL, form);
             yield return EventRegisterProcessor;
 
-            // "-1" means the user was already registered; any other reply counts as success.
-            if (EventRegisterProcessor.text.Contains("-1"))
+            // A failed request or "-1" (the user was already registered) is a refusal; any other
+            // reply counts as success.
+            if (!string.IsNullOrEmpty(EventRegisterProcessor.error) || EventRegisterProcessor.text.Contains("-1"))
             {
                 DialogManager.ShowAlert("\n" + MsgManager.getAlertMSG("#event_registered"), null, "<color=#009688>OK</color>");
             }
@@ -119,7 +120,7 @@ public class EventManager : MonoBehaviour
 
         EventDatas = JsonMapper.ToObject(DatasDownloader.text);
         yield return EventDatas;
-        LoadContent();
+        if (EventDatas.Count > 0) LoadContent();
     }
 
     void LoadContent()
@@ -144,9 +145,11 @@ public class EventManager : MonoBehaviour
 
     IEnumerator LoadImage()
     {
+        // The event this image is for, kept while it downloads, since paging moves index.
+        int at = index;
         // The image path, with slashes swapped for underscores, becomes a flat cache file name
         // under persistentDataPath.
-        string FilePath = Application.persistentDataPath + EventDatas[index]["HinhAnhSK"].ToString().Replace("/", "_");
+        string FilePath = Application.persistentDataPath + "/" + (EventDatas[index]["HinhAnhSK"] == null ? string.Empty : EventDatas[index]["HinhAnhSK"].ToString()).Replace("/", "_");
 
         if (System.IO.File.Exists(FilePath))
         {
@@ -170,12 +173,13 @@ public class EventManager : MonoBehaviour
 
             if (imageLoader.size > 0)
             {
-                Texture2D img = CropImage(imageLoader.texture);
+                Texture2D download = imageLoader.texture;
+                Texture2D img = CropImage(download);
                 // The uncropped download is saved, so a cached image is cropped again when it is
                 // read back.
-                System.IO.File.WriteAllBytes(FilePath, imageLoader.texture.EncodeToJPG());
-                Image.texture = img;
-                listEventTexture[index] = img;
+                System.IO.File.WriteAllBytes(FilePath, download.EncodeToJPG());
+                if (at == index) Image.texture = img;
+                listEventTexture[at] = img;
 
                 // Fades in over about one second, since alpha rises by deltaTime each frame.
                 while (Image.color.a < 1)
@@ -207,9 +211,9 @@ public class EventManager : MonoBehaviour
         }
         else
         {
-            // For a wide image, e.g. 1000×500 (change −5), 50 columns are cut from the left,
-            // leaving 950×500.
-            W -= (int)(W * -change / 100f);
+            // For a wide image, e.g. 1000×500 (change −5), 90 columns are cut from the left,
+            // leaving 910×500.
+            W -= (int)(W * -change / 55f);
             offX = src.width - W;
         }
 

@@ -102,7 +102,7 @@ public static class MsgManager
             { "#event_registered", new msgContainer("Sự kiện này đã được đăng ký.","Event has been registered.")},
             { "#event_register_succressful", new msgContainer("Đăng ký tham gia sự kiện thành công.","Register event successful.")},
             { "#forgot_incorrect", new msgContainer("Email hoặc số điện thoại không đúng.","Email or Phone number is incorrect.")},
-            { "#forgot_successful", new msgContainer("Khôi phục mật khẩu thành công, vui lòng kiểm tra Email.","#forgot_successful")},
+            { "#forgot_successful", new msgContainer("Khôi phục mật khẩu thành công, vui lòng kiểm tra Email.","Password reset successful, please check your email.")},
             { "#login_incorrect", new msgContainer("Tên tài khoản hoặc mật khẩu không đúng.","Username or password is incorrect.")},
             { "#email_invalid", new msgContainer("Email không hợp lệ.","Email is invalid.")},
             { "#confirm_invalid", new msgContainer("Mật khẩu xác nhận không đúng.","Confirm password is not match.")},

@@ -29,7 +29,7 @@ public class MemberCard : MonoBehaviour
     {
         yield return new WaitForEndOfFrame();
         // "_avatar" keeps member avatars apart from event images cached under the same path.
-        string FilePath = Application.persistentDataPath + Data["HinhAnhTV"].ToString().Replace("/", "_") + "_avatar";
+        string FilePath = Application.persistentDataPath + "/" + (Data["HinhAnhTV"] == null ? string.Empty : Data["HinhAnhTV"].ToString()).Replace("/", "_") + "_avatar";
 
         if (System.IO.File.Exists(FilePath))
         {

@@ -38,6 +38,10 @@ public class MemberCardManager : MonoBehaviour {
 
     int Index = 0;
     int LastIndex = 0;
+    /// <summary>
+    /// Counts the loads started; a load stops adding cards once a newer one has started.
+    /// </summary>
+    int loads;
 
     /// <summary>
     /// Scroll callback. A pull more than pullDistane (150) units down starts a reload, and every
@@ -46,7 +50,7 @@ public class MemberCardManager : MonoBehaviour {
     public void ScrollerScrollingChanged() {
         if (isReloading == false) {
             if (rectTransformScrollContent.anchoredPosition.y < -pullDistane) {
-                StartCoroutine(ReloadList(manager.Datas));
+                StartCoroutine(ReloadList(null));
                 isReloading = true;
                 return;
             }
@@ -128,12 +132,13 @@ public class MemberCardManager : MonoBehaviour {
     /// box.
     /// </summary>
     IEnumerator LoadList(List<JsonData> Datas) {
+        int load = ++loads;
         yield return new WaitForEndOfFrame();
 
         DialogProgress dialog = DialogManager.ShowProgressCircular("\n" + MsgManager.getAlertMSG("#loading"), null, null, false);
         int size = Datas.Count;
 
-        for (int i = 0; i != size; ++i) {
+        for (int i = 0; i != size && load == loads; ++i) {
             list.Add(CreateCard(Datas[i], list.Count <= ApplyRange ? transformContent : transformRecycleBox));
             yield return new WaitForEndOfFrame();
         }
@@ -149,6 +154,13 @@ public class MemberCardManager : MonoBehaviour {
     /// </summary>
     IEnumerator ReloadList(List<JsonData> Datas) {
 
+        // A pull passes no list: the members are downloaded again and the cards are built from
+        // the fresh copy.
+        if (Datas == null) {
+            yield return manager.LoadData();
+            Datas = manager.Datas;
+        }
+
         rectTransformScrollContent.sizeDelta = new Vector2(rectTransformScrollContent.sizeDelta.x, 0);
 
         foreach (GameObject item in list) {
@@ -156,10 +168,9 @@ public class MemberCardManager : MonoBehaviour {
         }
 
         list.Clear();
-
-        // Datas was captured before this call, so cards are built from the old data while ReLoad
-        // downloads a fresh copy in the background.
-        manager.ReLoad();
+        listSize = 0;
+        Index = 0;
+        LastIndex = 0;
 
         yield return LoadList(Datas);
 

@@ -22,14 +22,13 @@ public class MemberDetailScreen : MonoBehaviour {
         Name.text = memberCard.Data["HoTen"].ToString();
         // A null ThongTinTV shows as an empty line.
         Information.text = "\n" + (memberCard.Data["ThongTinTV"] == null ? string.Empty : memberCard.Data["ThongTinTV"].ToString());
-        StartCoroutine(ImageLoad(memberCard.Data["HinhAnhTV"].ToString()));
+        StartCoroutine(ImageLoad(memberCard.Data["HinhAnhTV"] == null ? null : memberCard.Data["HinhAnhTV"].ToString()));
     }
 
     IEnumerator ImageLoad(string urlImage)
     {
-        // The cache file name is the URL with every '/' turned into '_', added straight after
-        // persistentDataPath with no separator.
-        string FilePath = Application.persistentDataPath + urlImage.Replace('/','_');
+        // The cache file name is the URL with every '/' turned into '_', in persistentDataPath.
+        string FilePath = Application.persistentDataPath + "/" + (urlImage == null ? string.Empty : urlImage.Replace('/','_'));
         if (File.Exists(FilePath))
         {
             byte[] ImageData = File.ReadAllBytes(FilePath);
@@ -46,9 +45,10 @@ public class MemberDetailScreen : MonoBehaviour {
             yield return ImageDownloader;
             if (ImageDownloader.size > 0)
             {
-                Image.texture = ImageDownloader.texture;
+                Texture2D tex = ImageDownloader.texture;
+                Image.texture = tex;
                 // The image is saved again as JPG, so later loads read that re-encoded copy.
-                File.WriteAllBytes(FilePath, ImageDownloader.texture.EncodeToJPG());
+                File.WriteAllBytes(FilePath, tex.EncodeToJPG());
                 Destroy(ImageDownloader.texture);
                 Image.rectTransform.sizeDelta = new Vector2(Image.texture.width,Image.texture.height);
             }

@@ -15,13 +15,13 @@ public class MemberManager : MonoBehaviour {
     public int ClubID;
 
     /// <summary>
-    /// ClubID 0 or below means all clubs. A new list is built on every read, and MemberDatas must
-    /// be loaded first.
+    /// ClubID 0 or below means all clubs. A new list is built on every read; it is empty until
+    /// MemberDatas is loaded.
     /// </summary>
     public List<JsonData> Datas {
         get {
             List<JsonData> list = new List<JsonData>();
-            int size = MemberDatas.Count;
+            int size = MemberDatas == null ? 0 : MemberDatas.Count;
             for (int i = 0; i != size; ++i) {
                 if (ClubID > 0) {
                     if (System.Convert.ToInt32(MemberDatas[i]["IDCLB"].ToString()) == ClubID) {
@@ -44,7 +44,8 @@ public class MemberManager : MonoBehaviour {
         form.AddField("soluong", 10);
         WWW DatasDownloader = new WWW(WebServiceURL.memberListURL,form);
         yield return DatasDownloader;
-        MemberDatas = JsonMapper.ToObject(DatasDownloader.text);
+        // A failed download keeps the members loaded before.
+        if (string.IsNullOrEmpty(DatasDownloader.error)) MemberDatas = JsonMapper.ToObject(DatasDownloader.text);
     }
 
     /// <summary>

@@ -90,8 +90,8 @@ public class NavDrawer : MonoBehaviour {
             Buttons[0].SetActive(false); Buttons[1].SetActive(false);
             Buttons[2].SetActive(true); Buttons[3].SetActive(true); Buttons[4].SetActive(true);
             int Permission = 0;
-            // An empty IDChuoiShop counts as 0, which means no shop permission.
-            if (UserData["IDChuoiShop"].ToString() != string.Empty) {
+            // A missing or empty IDChuoiShop counts as 0, which means no shop permission.
+            if (UserData["IDChuoiShop"] != null && UserData["IDChuoiShop"].ToString() != string.Empty) {
                 Permission = System.Convert.ToInt32(UserData["IDChuoiShop"].ToString());
             }
 

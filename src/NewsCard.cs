@@ -44,10 +44,10 @@ public class NewsCard : MonoBehaviour {
      IEnumerator ImageLoader()
     {
         yield return new WaitForEndOfFrame();
-        string[] Str = Data["HinhAnhTT"].ToString().Split('/');
+        string[] Str = (Data["HinhAnhTT"] == null ? string.Empty : Data["HinhAnhTT"].ToString()).Split('/');
         string FileName = Str[Str.Length - 1];
         // Two news images with the same file name in different folders share one cache file.
-        string FilePath = Application.persistentDataPath + FileName;
+        string FilePath = Application.persistentDataPath + "/" + FileName;
         if (File.Exists(FilePath))
         {
             byte[] ImageData = File.ReadAllBytes(FilePath);
@@ -66,8 +66,9 @@ public class NewsCard : MonoBehaviour {
             yield return ImageDownloader;
             if (ImageDownloader.size > 0)
             {
-                Image.texture = ImageDownloader.texture;
-                File.WriteAllBytes(FilePath, ImageDownloader.texture.EncodeToJPG());
+                Texture2D tex = ImageDownloader.texture;
+                Image.texture = tex;
+                File.WriteAllBytes(FilePath, tex.EncodeToJPG());
                 // The fade takes about one second, because alpha rises by deltaTime each frame.
                 while (Image.color.a < 1)
                 {

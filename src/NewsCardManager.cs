@@ -99,6 +99,11 @@ public class NewsCardManager : MonoBehaviour {
         form.AddField("lang", 100); 
         WWW dataDownloader = new WWW(WebServiceURL.newsURL,form);
         yield return dataDownloader;
+        if (!string.IsNullOrEmpty(dataDownloader.error))
+        {
+            dialog.Hide();
+            yield break;
+        }
         JsonData Datas = JsonMapper.ToObject(dataDownloader.text);
         // Yielding an object that is not a yield instruction just waits one frame.
         yield return Datas;
@@ -128,6 +133,8 @@ public class NewsCardManager : MonoBehaviour {
         }
 
         list.Clear();
+        Index = 0;
+        LastIndex = 0;
 
         yield return LoadList();
 

@@ -56,18 +56,22 @@ public class PayPendingCardManager : MonoBehaviour {
 		if (Index < 0) Index = 0;
 		if (Index > list.Count - 1) Index = list.Count - 1;
 
-		// Index is at least 1 here, so Index - 1 stays in range.
+		// i is at least 1 here, so i - 1 stays in range.
 		if (Index > MaxIndex) {
-			if (list [Index - 1].activeSelf)
-				list [Index - 1].SetActive (false);
-			if (Index + 6 < list.Count && !list [Index + 6].activeSelf) 
-				list [Index + 6].SetActive (true);
+			for (int i = MaxIndex + 1; i <= Index; i++) {
+				if (list [i - 1].activeSelf)
+					list [i - 1].SetActive (false);
+				if (i + 6 < list.Count && !list [i + 6].activeSelf) 
+					list [i + 6].SetActive (true);
+			}
 			MaxIndex = Index;
 		}else if (Index < MaxIndex){
-			if (!list [Index].activeSelf ) 
-				list [Index].SetActive (true);
-			if (Index + 7 < list.Count && list [Index + 7].activeSelf )
-				list [Index + 7].SetActive (false);
+			for (int i = MaxIndex - 1; i >= Index; i--) {
+				if (!list [i].activeSelf ) 
+					list [i].SetActive (true);
+				if (i + 7 < list.Count && list [i + 7].activeSelf )
+					list [i + 7].SetActive (false);
+			}
 			MaxIndex = Index;
 		}
 	}
@@ -82,6 +86,10 @@ public class PayPendingCardManager : MonoBehaviour {
 		form.AddField ("idshop", GlobalVariable.UserData ["IDChuoiShop"].ToString());
 		WWW DatasDownloader = new WWW (WebServiceURL.payPendingURL, form);
 		yield return DatasDownloader;
+		if (!string.IsNullOrEmpty (DatasDownloader.error)) {
+			dialog.Hide ();
+			yield break;
+		}
 
 		JsonData Datas = JsonMapper.ToObject (DatasDownloader.text);
 		yield return Datas;
@@ -102,6 +110,7 @@ public class PayPendingCardManager : MonoBehaviour {
 		foreach (var o in list)
 			Destroy(o);
 		list.Clear ();
+		MaxIndex = 0;
 		yield return LoadList ();
 		isReloading = false;
 	}

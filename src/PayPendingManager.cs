@@ -78,8 +78,8 @@ public class PayPendingManager : MonoBehaviour {
 			yield return www;
 
 			string result = www.text;
-			// Any reply without "-1" counts as success.
-			if (result.Contains ("-1")) {
+			// A failed request or a reply with "-1" is a failure; any other reply counts as success.
+			if (!string.IsNullOrEmpty (www.error) || result.Contains ("-1")) {
 				DialogManager.ShowAlert ("Fail", null, "<color=#009688>OK</color>");
 			} else {
 

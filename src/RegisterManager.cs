@@ -86,7 +86,7 @@ public class RegisterManager : MonoBehaviour
         form.AddField("password", Password.text);
         WWW registerProcessor = new WWW(WebServiceURL.registerURL, form);
         yield return registerProcessor;
-        if (registerProcessor.text.Contains("-1"))
+        if (!string.IsNullOrEmpty(registerProcessor.error) || registerProcessor.text.Contains("-1"))
         {
             DialogManager.ShowAlert("\n" + MsgManager.getAlertMSG("#email_invalid"), null, "Đồng Ý", null, null, null, null);
         }

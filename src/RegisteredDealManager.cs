@@ -103,6 +103,11 @@ public class RegisteredDealManager : MonoBehaviour
 
         WWW DatasDownloader = new WWW(WebServiceURL.registeredDealURL, form);
         yield return DatasDownloader;
+        if (!string.IsNullOrEmpty(DatasDownloader.error))
+        {
+            dialog.Hide();
+            yield break;
+        }
 
         JsonData Datas = JsonMapper.ToObject(DatasDownloader.text);
         yield return Datas;
@@ -114,6 +119,8 @@ public class RegisteredDealManager : MonoBehaviour
             list.Add(CreateCard(Datas[i], list.Count <= ApplyRange ? transformContent : transformRecycleBox));
             yield return new WaitForEndOfFrame();
         }
+
+        listSize = list.Count;
 
         dialog.Hide();
     }
@@ -127,6 +134,9 @@ public class RegisteredDealManager : MonoBehaviour
             Destroy(go);
 
         list.Clear();
+        listSize = 0;
+        Index = 0;
+        LastIndex = 0;
     }
 
     GameObject CreateCard(JsonData Data, Transform parent)

@@ -59,8 +59,8 @@ public class SendCommentManager : MonoBehaviour
             WWW SendCommendProcessor = new WWW(WebServiceURL.sendCommentURL, form);
             yield return SendCommendProcessor;
 
-            // "-1" means the comment was rejected; any other reply closes the screen.
-            if (SendCommendProcessor.text.Contains("-1"))
+            // A failed request or "-1" means the comment was not stored; any other reply closes the screen.
+            if (!string.IsNullOrEmpty(SendCommendProcessor.error) || SendCommendProcessor.text.Contains("-1"))
             {
                 DialogManager.ShowAlert("\n" + MsgManager.getAlertMSG("#comment_issue"), null, "<color=#009688>OK</color>");
             }

@@ -55,18 +55,22 @@ public class ShopStatisticCardManager : MonoBehaviour {
 		if (Index > list.Count - 1) Index = list.Count - 1;
 
 		if (Index > MaxIndex) {
-			if (list [Index - 1].activeSelf)
-				list [Index - 1].SetActive (false);
-			// The window runs from Index to Index + 8. Stepping down shows the row below it, and
-			// stepping up hides Index + 9.
-			if (Index + 8 < list.Count && !list [Index + 8].activeSelf) 
-				list [Index + 8].SetActive (true);
+			for (int i = MaxIndex + 1; i <= Index; i++) {
+				if (list [i - 1].activeSelf)
+					list [i - 1].SetActive (false);
+				// The window runs from Index to Index + 8. Stepping down shows the row below it, and
+				// stepping up hides Index + 9.
+				if (i + 8 < list.Count && !list [i + 8].activeSelf) 
+					list [i + 8].SetActive (true);
+			}
 			MaxIndex = Index;
 		}else if (Index < MaxIndex){
-			if (!list [Index].activeSelf ) 
-				list [Index].SetActive (true);
-			if (Index + 9 < list.Count && list [Index + 9].activeSelf )
-				list [Index + 9].SetActive (false);
+			for (int i = MaxIndex - 1; i >= Index; i--) {
+				if (!list [i].activeSelf ) 
+					list [i].SetActive (true);
+				if (i + 9 < list.Count && list [i + 9].activeSelf )
+					list [i + 9].SetActive (false);
+			}
 			MaxIndex = Index;
 		}
 	}
@@ -79,6 +83,10 @@ public class ShopStatisticCardManager : MonoBehaviour {
 		form.AddField ("idchuoishop", GlobalVariable.UserData ["IDChuoiShop"].ToString ());
 		WWW dataDownloader = new WWW (WebServiceURL.paidListURL, form);
 		yield return dataDownloader;
+		if (!string.IsNullOrEmpty (dataDownloader.error)) {
+			dialog.Hide ();
+			yield break;
+		}
 		JsonData Datas = JsonMapper.ToObject (dataDownloader.text);
 		yield return Datas;
 		var size = Datas.Count;
@@ -96,6 +104,7 @@ public class ShopStatisticCardManager : MonoBehaviour {
 		foreach (var o in list)
 			Destroy(o);
 		list.Clear ();
+		MaxIndex = 0;
 	}
 
 	GameObject CreateCard(JsonData Data, float yPos, bool enable){

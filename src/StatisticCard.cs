@@ -31,7 +31,7 @@ public class StatisticCard : MonoBehaviour {
 		ShopName.text = shopName;
 		yield return shopName;
 
-		var address = (StatisticCardData ["TenShop"] != null) ? StatisticCardData ["TenShop"].ToString() : string.Empty;
+		var address = (StatisticCardData ["DiaChi"] != null) ? StatisticCardData ["DiaChi"].ToString() : string.Empty;
 		Address.text = address;
 		yield return address;
 

@@ -50,16 +50,20 @@ public class StatisticCardManager : MonoBehaviour {
 		// This uses the same window as the pending list: Index to Index + 6, with one row toggled
 		// at each edge per step.
 		if (Index > MaxIndex) {
-			if (list [Index - 1].activeSelf)
-				list [Index - 1].SetActive (false);
-			if (Index + 6 < list.Count && !list [Index + 6].activeSelf) 
-				list [Index + 6].SetActive (true);
+			for (int i = MaxIndex + 1; i <= Index; i++) {
+				if (list [i - 1].activeSelf)
+					list [i - 1].SetActive (false);
+				if (i + 6 < list.Count && !list [i + 6].activeSelf) 
+					list [i + 6].SetActive (true);
+			}
 			MaxIndex = Index;
 		}else if (Index < MaxIndex){
-			if (!list [Index].activeSelf ) 
-				list [Index].SetActive (true);
-			if (Index + 7 < list.Count && list [Index + 7].activeSelf )
-				list [Index + 7].SetActive (false);
+			for (int i = MaxIndex - 1; i >= Index; i--) {
+				if (!list [i].activeSelf ) 
+					list [i].SetActive (true);
+				if (i + 7 < list.Count && list [i + 7].activeSelf )
+					list [i + 7].SetActive (false);
+			}
 			MaxIndex = Index;
 		}
 	}
@@ -87,6 +91,7 @@ public class StatisticCardManager : MonoBehaviour {
 		foreach (var o in list)
 			Destroy(o);
 		list.Clear ();
+		MaxIndex = 0;
 	}
 
 	GameObject CreateEventCard(JsonData StatisticCardData, float yPos, bool enable){

@@ -97,6 +97,12 @@ public class AccountTests
         Assert.Equal("Mật khẩu xác nhận không đúng.", Session.Alert);
         Assert.Null(GlobalVariable.UserData);
         Assert.Equal("fail", Session.Post("checklogin", "username=trang&password=secret"));
+
+        Session.Run("ok");
+        Session.Network(false);
+        FillRegister("trang", "trang@example.com", "secret");
+        Assert.Null(GlobalVariable.UserData);
+        Assert.False(Session.Waiting);
     }
 
     [Fact]

@@ -27,6 +27,7 @@ public class DealTests
         Assert.False(Session.Active(Card + "/Tag1"));
         Assert.Equal(640, Session.Picture(Card + "/Image").width);
         Assert.Equal(128, Session.Picture(Card + "/Logo").width);
+        Assert.Equal(640, Session.Picture(All + "/List/Content/1/Image").width);
         Assert.True(File.Exists(Session.DataPath + "images_deals_1.png"));
         Assert.NotEqual(string.Empty, Session.Text(All + "/Slider/Name"));
 
@@ -115,6 +116,24 @@ public class DealTests
     }
 
     [Fact]
+    public void CommentsScrolledAgainAfterTheScreenReopensShowTheSameWindow()
+    {
+        Session.Begin();
+        for (int i = 4; i <= 10; i++) Session.Post("guigopy", "username=1&idshop=1&iduudai=1&idchuoishop=0&gopy=c" + i);
+        Session.Run("call " + All + "/List/Content/0 CardClick");
+        string[] first = null;
+        for (int pass = 0; pass < 2; pass++)
+        {
+            Session.Run("call Canvas/Main Transition CommentScreen", "scroll Canvas/Main/CommentScreen/List 160",
+                "scroll Canvas/Main/CommentScreen/List 310", "scroll Canvas/Main/CommentScreen/List 460");
+            var shown = Session.Names("Canvas/Main/CommentScreen/List/Content", "Comment");
+            Assert.Equal(first ?? new[] { "c4\n", "c5\n", "c6\n", "c7\n", "c8\n", "c9\n" }, shown);
+            first = shown;
+            Session.Run("call Canvas/Main Back");
+        }
+    }
+
+    [Fact]
     public void MembersCommentIsStoredAndThenShown()
     {
         Session.Begin();
@@ -136,5 +155,42 @@ public class DealTests
         Session.Run("call Canvas/Main Transition UsedDealScreen");
 
         Assert.Equal(new[] { "Bánh ngọt chiều", "Tiệc công ty", "Xông hơi" }, Session.Names("Canvas/Main/UsedDealScreen/List/Content"));
+
+        foreach (var deal in new[] { "1", "3", "5" }) Session.Post("dangkysudung", "username=3&theuudai=" + deal);
+        for (int pass = 0; pass < 2; pass++)
+        {
+            Session.Run("call Canvas/Main Transition DealScreen", "call Canvas/Main Transition UsedDealScreen",
+                "scroll Canvas/Main/UsedDealScreen/List 350", "scroll Canvas/Main/UsedDealScreen/List 700", "scroll Canvas/Main/UsedDealScreen/List 1000");
+            Assert.Equal(new[] { "Tiệc công ty", "Chăm sóc da", "Xông hơi" }, Session.Names("Canvas/Main/UsedDealScreen/List/Content"));
+        }
+    }
+
+    [Fact]
+    public void ALostNetworkShowsNoSuccessAndLeavesNoDialogOpen()
+    {
+        Session.Begin();
+        Session.SignIn("member1");
+        Session.Run("call " + All + "/List/Content/0 CardClick");
+        Session.Network(false);
+
+        Session.Run("call " + Detail + " UseDealClick");
+        Assert.NotEqual("Sử dụng thẻ thành công.", Session.Alert);
+        Assert.True(Commands.Find(Detail + "/UseDeal").GetComponent<Button>().interactable);
+
+        Session.Run("ok", "call Canvas/Main Transition SendCommentScreen",
+            "type Canvas/Main/SendCommentScreen/Comment Rất tốt", "call Canvas/Main/SendCommentScreen SubmitCommentClick");
+        Assert.Equal("Không thể gửi góp ý.", Session.Alert);
+        Assert.True(Session.Active("Canvas/Main/SendCommentScreen"));
+
+        Session.Run("ok", "call Canvas/Main Transition CommentScreen");
+        Assert.False(Session.Waiting);
+        Session.Run("call Canvas/Main Transition UsedDealScreen");
+        Assert.False(Session.Waiting);
+        Session.Run("call Canvas/Main Transition DealScreen", "scroll " + All + "/List -200");
+        Assert.False(Session.Waiting);
+
+        Session.Network(true);
+        Session.Run("scroll " + All + "/List -200");
+        Assert.Equal(4, Session.Children(All + "/List/Content"));
     }
 }

@@ -53,6 +53,16 @@ static class Session
         Commands.Start();
     }
 
+    /// <summary>Takes the service down, as a lost network does, or brings it back with fresh data.</summary>
+    public static void Network(bool up)
+    {
+        service.Stop();
+        if (up) service = MembersService.Start(port);
+    }
+
+    /// <summary>Whether a progress dialog is still open.</summary>
+    public static bool Waiting { get { return DialogManager.Open.OfType<DialogProgress>().Any(); } }
+
     public static string Run(params string[] lines)
     {
         return string.Join("\n", lines.Select(Commands.Run));

@@ -44,6 +44,48 @@ public class ShopTests
     }
 
     [Fact]
+    public void PendingListShowsTheRowsAtTheViewAfterAFastScroll()
+    {
+        Session.Begin();
+        for (int member = 1; member <= 12; member++) Session.Post("dangkysudung", "username=" + member + "&theuudai=1");
+        Session.SignIn("shop1");
+        Session.Run("call Canvas/Main Transition PayPendingScreen", "scroll " + Pay + "/List 400");
+        Assert.Equal(Enumerable.Range(5, 7), ActiveRows());
+
+        Session.Run("scroll " + Pay + "/List 0");
+        Assert.Equal(Enumerable.Range(0, 7), ActiveRows());
+    }
+
+    static int[] ActiveRows()
+    {
+        return Enumerable.Range(0, Session.Children(Pay + "/List/Content"))
+            .Where(i => Commands.Find(Pay + "/List/Content/" + i).activeSelf).ToArray();
+    }
+
+    [Fact]
+    public void ALostNetworkShowsNoSuccessAndLeavesNoDialogOpen()
+    {
+        Session.Begin();
+        Session.SignIn("shop1");
+        Session.Run("call Canvas/Main Transition PayPendingScreen", "call " + Pay + "/List/Content/0 CardClick", "type " + Pay + "/Form/Sales 1000000");
+        Session.Network(false);
+
+        Session.Run("call " + Pay + " SavePendingClick", "ok");
+        Assert.Equal("Fail", Session.Alert);
+        Assert.Equal("Hung", Session.Text(Pay + "/Form/MemberName"));
+
+        Session.Run("ok", "scroll " + Pay + "/List -200");
+        Assert.False(Session.Waiting);
+        Session.Network(true);
+        Session.Run("scroll " + Pay + "/List -200");
+        Assert.Equal(1, Session.Children(Pay + "/List/Content"));
+
+        Session.Network(false);
+        Session.Run("call Canvas/Main Transition ShopStatisticScreen");
+        Assert.False(Session.Waiting);
+    }
+
+    [Fact]
     public void StatisticsListTheMembersPaidBillsAndTheirTotal()
     {
         Session.Begin();
@@ -53,6 +95,7 @@ public class ShopTests
         const string Content = "Canvas/Main/StatisticScreen/List/Content";
         Assert.Equal(new[] { "Lan Coffee Hoàn Kiếm", "Sen Spa Đà Nẵng" }, new[] { Session.Text(Content + "/0/ShopName"), Session.Text(Content + "/1/ShopName") });
         Assert.Equal("400,000 VNĐ", Session.Text(Content + "/0/Fee"));
+        Assert.Equal("12 Hàng Bài, Hà Nội", Session.Text(Content + "/0/Address"));
         Assert.Equal("620,000 VND", Session.Text("Canvas/Main/StatisticScreen/Total"));
     }
 

@@ -244,15 +244,15 @@ namespace UnityEngine
 
     public static class Application
     {
-        /// <summary>PERSISTENT_DATA_PATH, used as given: the scripts append file names to it.</summary>
+        /// <summary>PERSISTENT_DATA_PATH, with no separator at its end, as the engine gives it.</summary>
         public static string persistentDataPath
         {
             get
             {
                 string path = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-                if (string.IsNullOrEmpty(path)) path = Path.Combine(Path.GetTempPath(), "members-app") + "/";
-                Directory.CreateDirectory(Path.GetDirectoryName(path + "_"));
-                return path;
+                if (string.IsNullOrEmpty(path)) path = Path.Combine(Path.GetTempPath(), "members-app");
+                Directory.CreateDirectory(path);
+                return path.TrimEnd('/');
             }
         }
 
@@ -265,7 +265,7 @@ namespace UnityEngine
     {
         static Dictionary<string, string> values;
 
-        static string FilePath { get { return Application.persistentDataPath + "PlayerPrefs.json"; } }
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
 
         static Dictionary<string, string> Values
         {
@@ -311,6 +311,7 @@ namespace UnityEngine
         readonly Task task;
         byte[] body = new byte[0];
         string failure;
+        bool waited;
 
         public WWW(string url) : this(url, null) { }
 
@@ -361,7 +362,13 @@ namespace UnityEngine
             }
         }
 
-        public bool MoveNext() { return !isDone; }
+        /// <summary>As in the engine, a routine waiting on a request resumes on a later frame, never on the one it started.</summary>
+        public bool MoveNext()
+        {
+            if (waited) return !isDone;
+            waited = true;
+            return true;
+        }
         public object Current { get { return null; } }
         public void Reset() { }
     }

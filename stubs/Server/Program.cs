@@ -395,7 +395,7 @@ public class MembersService
                     {
                         { "IDBill", V(b, "IDBill") }, { "TenShop", V(shop, "TenShop") },
                         { "LogoTron", V(shop, "LogoTron") }, { "Fee", Num(V(b, "Fee")).ToString() },
-                        { "ThoiGian", V(b, "ThoiGian") }, { "TenUuDai", V(deal, "TenUuDai") },
+                        { "ThoiGian", V(b, "ThoiGian") }, { "TenUuDai", V(deal, "TenUuDai") }, { "DiaChi", V(shop, "DiaChi") },
                     };
                 }));
 

@@ -19,7 +19,7 @@ public class DealCardManager : MonoBehaviour
     private int listSize;
     private List<GameObject> list = new List<GameObject>();
 
-    private float pullDistane = 150f;
+    private float pullDistance = 150f;
     private bool isReloading = false;
 
     //
@@ -49,7 +49,7 @@ public class DealCardManager : MonoBehaviour
     {
         if (!isReloading)
         {
-            if (rectTransformScrollContent.anchoredPosition.y < -pullDistane)
+            if (rectTransformScrollContent.anchoredPosition.y < -pullDistance)
             {
                 StartCoroutine(ReloadList());
                 isReloading = true;

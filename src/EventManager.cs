@@ -35,7 +35,7 @@ public class EventManager : MonoBehaviour
     /// <summary>
     /// Cropped textures kept by event index.
     /// </summary>
-    Dictionary<int, Texture2D> listEventTexture = new Dictionary<int, Texture2D>();
+    Dictionary<int, Texture2D> eventTextures = new Dictionary<int, Texture2D>();
 
     void Start()
     {
@@ -134,7 +134,7 @@ public class EventManager : MonoBehaviour
         // until it arrives.
         try
         {
-            Image.texture = listEventTexture[index];
+            Image.texture = eventTextures[index];
         }
         catch
         {
@@ -163,7 +163,7 @@ public class EventManager : MonoBehaviour
                 // A cached image loads at once, so the alpha is raised to full immediately instead
                 // of faded.
                 Image.color += new Color(0, 0, 0, 1);
-                listEventTexture[index] = img;
+                eventTextures[index] = img;
             }
         }
         else if (EventDatas[index]["HinhAnhSK"] != null)
@@ -179,7 +179,7 @@ public class EventManager : MonoBehaviour
                 // read back.
                 System.IO.File.WriteAllBytes(FilePath, download.EncodeToJPG());
                 if (at == index) Image.texture = img;
-                listEventTexture[at] = img;
+                eventTextures[at] = img;
 
                 // Fades in over about one second, since alpha rises by deltaTime each frame.
                 while (Image.color.a < 1)
@@ -219,11 +219,11 @@ public class EventManager : MonoBehaviour
 
         Color[] pix = src.GetPixels(offX, offY, W, H);
 
-        Texture2D cropedImage = new Texture2D(W, H, TextureFormat.RGB24, false);
-        cropedImage.SetPixels(0, 0, W, H, pix);
-        cropedImage.Apply();
+        Texture2D croppedImage = new Texture2D(W, H, TextureFormat.RGB24, false);
+        croppedImage.SetPixels(0, 0, W, H, pix);
+        croppedImage.Apply();
 
-        return cropedImage;
+        return croppedImage;
     }
 
     // "OnClick" function of button |<

@@ -41,11 +41,11 @@ public class LoginManager : MonoBehaviour {
             {
                 if (!FB.IsLoggedIn)
                 {
-                    List<string> permission_type = new List<string>();
-                    permission_type.Add("public_profile");
-                    permission_type.Add("email");
-                    permission_type.Add("user_friends");
-                    FB.LogInWithReadPermissions(permission_type, FBHandleResult);
+                    List<string> permissions = new List<string>();
+                    permissions.Add("public_profile");
+                    permissions.Add("email");
+                    permissions.Add("user_friends");
+                    FB.LogInWithReadPermissions(permissions, FBHandleResult);
                 }
                 else
                 {
@@ -54,11 +54,11 @@ public class LoginManager : MonoBehaviour {
             });
         else if (!FB.IsLoggedIn)
         {
-            List<string> permission_type = new List<string>();
-            permission_type.Add("public_profile");
-            permission_type.Add("email");
-            permission_type.Add("user_friends");
-            FB.LogInWithReadPermissions(permission_type, FBHandleResult);
+            List<string> permissions = new List<string>();
+            permissions.Add("public_profile");
+            permissions.Add("email");
+            permissions.Add("user_friends");
+            FB.LogInWithReadPermissions(permissions, FBHandleResult);
         }
         else
         {

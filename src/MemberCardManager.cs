@@ -24,7 +24,7 @@ public class MemberCardManager : MonoBehaviour {
     int listSize;
     int currentClub;
 
-    float pullDistane = 150;
+    float pullDistance = 150;
     bool isReloading;
     int RecycleRange = 6;
     int ApplyRange = 6;
@@ -44,12 +44,12 @@ public class MemberCardManager : MonoBehaviour {
     int loads;
 
     /// <summary>
-    /// Scroll callback. A pull more than pullDistane (150) units down starts a reload, and every
+    /// Scroll callback. A pull more than pullDistance (150) units down starts a reload, and every
     /// scroll event is ignored until that reload sets isReloading back to false.
     /// </summary>
     public void ScrollerScrollingChanged() {
         if (isReloading == false) {
-            if (rectTransformScrollContent.anchoredPosition.y < -pullDistane) {
+            if (rectTransformScrollContent.anchoredPosition.y < -pullDistance) {
                 StartCoroutine(ReloadList(null));
                 isReloading = true;
                 return;

@@ -17,7 +17,7 @@ public class NewsCardManager : MonoBehaviour {
     List<GameObject> list = new List<GameObject>();
     int listSize;
 
-    float pullDistane = 150;
+    float pullDistance = 150;
     bool isReloading;
     int RecycleRange = 6;
     int ApplyRange = 6;
@@ -39,7 +39,7 @@ public class NewsCardManager : MonoBehaviour {
     /// </summary>
     public void ScrollerScrollingChanged() {
         if (isReloading == false) {
-            if (rectTransformScrollContent.anchoredPosition.y < -pullDistane) {
+            if (rectTransformScrollContent.anchoredPosition.y < -pullDistance) {
                 StartCoroutine(ReloadList());
                 isReloading = true;
                 return;

@@ -50,13 +50,13 @@ public class RegisteredDealManager : MonoBehaviour
 
         // Index tracks the top visible card; moving one step per scroll event means fast scrolls
         // catch up over several events.
-        RectTransform sp = list[Index].GetComponent<RectTransform>();
+        RectTransform rect = list[Index].GetComponent<RectTransform>();
 
-        if (rectTransformScrollContent.anchoredPosition.y < Mathf.Abs(sp.anchoredPosition.y))
+        if (rectTransformScrollContent.anchoredPosition.y < Mathf.Abs(rect.anchoredPosition.y))
         {
             Index--;
         }
-        else if (rectTransformScrollContent.anchoredPosition.y > Mathf.Abs(sp.anchoredPosition.y) + sp.sizeDelta.y)
+        else if (rectTransformScrollContent.anchoredPosition.y > Mathf.Abs(rect.anchoredPosition.y) + rect.sizeDelta.y)
         {
             Index++;
         }

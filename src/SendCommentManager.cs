@@ -56,11 +56,11 @@ public class SendCommentManager : MonoBehaviour
             form.AddField("idchuoishop", GlobalVariable.UserData["IDChuoiShop"].ToString());
             form.AddField("gopy",       CommentInput.text);
 
-            WWW SendCommendProcessor = new WWW(WebServiceURL.sendCommentURL, form);
-            yield return SendCommendProcessor;
+            WWW SendCommentProcessor = new WWW(WebServiceURL.sendCommentURL, form);
+            yield return SendCommentProcessor;
 
             // A failed request or "-1" means the comment was not stored; any other reply closes the screen.
-            if (!string.IsNullOrEmpty(SendCommendProcessor.error) || SendCommendProcessor.text.Contains("-1"))
+            if (!string.IsNullOrEmpty(SendCommentProcessor.error) || SendCommentProcessor.text.Contains("-1"))
             {
                 DialogManager.ShowAlert("\n" + MsgManager.getAlertMSG("#comment_issue"), null, "<color=#009688>OK</color>");
             }

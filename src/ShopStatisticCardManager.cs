@@ -91,7 +91,7 @@ public class ShopStatisticCardManager : MonoBehaviour {
 		yield return Datas;
 		var size = Datas.Count;
 		for (int i = 0; i < size; i++) {
-			manager.SumFree (Convert.ToInt64(Datas [i] ["Fee"].ToString()));
+			manager.SumFee (Convert.ToInt64(Datas [i] ["Fee"].ToString()));
 			// Rows sit at -(40 + yStep * i), and only the first nine start active.
 			list.Add (CreateCard (Datas [i], -(40 + yStep * i), (i < 9) ? true : false));
 			rect.offsetMin -= new Vector2 (0, yStep);

@@ -20,7 +20,7 @@ public class ShopStatisticManager : MonoBehaviour {
 		TotalFee.text = string.Format("{0:#,##0 VND;(#,##0 VNĐ);''}", Fee);
 	}
 
-	public void SumFree(long fee){
+	public void SumFee(long fee){
 		Fee += fee;
 		TotalFee.text = string.Format("{0:#,##0 VND;(#,##0 VNĐ);''}", Fee);
 	}

@@ -79,9 +79,9 @@ public class StatisticCardManager : MonoBehaviour {
 		yield return StatisticCardDatas;
 		var size = StatisticCardDatas.Count;
 		for (int i = 0; i < size; i++) {
-			statisticManager.SumFree (Convert.ToInt64(StatisticCardDatas [i] ["Fee"].ToString()));
+			statisticManager.SumFee (Convert.ToInt64(StatisticCardDatas [i] ["Fee"].ToString()));
 			// yStep is 100 here, so rows sit at -50, -150, -250 and so on.
-			list.Add (CreateEventCard (StatisticCardDatas [i], -(50 + yStep * i), (i < 7) ? true : false));
+			list.Add (CreateCard (StatisticCardDatas [i], -(50 + yStep * i), (i < 7) ? true : false));
 			rect.offsetMin -= new Vector2 (0, yStep);
 		}
 	}
@@ -94,7 +94,7 @@ public class StatisticCardManager : MonoBehaviour {
 		MaxIndex = 0;
 	}
 
-	GameObject CreateEventCard(JsonData StatisticCardData, float yPos, bool enable){
+	GameObject CreateCard(JsonData StatisticCardData, float yPos, bool enable){
 		var obj = Instantiate(StatisticCard);
 		obj.transform.SetParent(transform);
 		obj.transform.localScale = StatisticCard.transform.localScale;

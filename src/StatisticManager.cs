@@ -37,7 +37,7 @@ public class StatisticManager : MonoBehaviour {
 		}
 	}
 
-	public void SumFree(long fee){
+	public void SumFee(long fee){
 		Fee += fee;
 		TotalFee.text = string.Format("{0:#,##0 VND;(#,##0 VNĐ);''}", Fee);
 	}

@@ -65,7 +65,7 @@ public class ClubCardManager : MonoBehaviour
 
     GameObject CreateCard(JsonData Data)
     {
-        GameObject o = (GameObject)Instantiate(Card);
+        GameObject o = Instantiate(Card);
         o.transform.SetParent(transform); // set parent của instantiate
         o.transform.localScale = Card.transform.localScale;
         o.GetComponent<ClubCard>().Data = Data;

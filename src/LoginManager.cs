@@ -82,7 +82,7 @@ public class LoginManager : MonoBehaviour {
     //Function below using for Fetched Facebook's profile
     private void FetchProfileCallback(IGraphResult result)
     {
-        Dictionary<string, object> profile = (Dictionary<string, object>)result.ResultDictionary;
+        IDictionary<string, object> profile = result.ResultDictionary;
 
         StartCoroutine(FbLoginChecking(AccessToken.CurrentAccessToken.UserId, profile["first_name"].ToString()));
     }

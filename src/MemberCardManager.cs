@@ -207,11 +207,7 @@ public class MemberCardManager : MonoBehaviour {
         if (value != string.Empty)
         {
             value = value.ToLower();
-            var Datas = manager.Datas.Where(x => {
-                bool key = true;
-                return x["HoTen"].ToString().ToLower().Contains(value) == key;
-            }
-            ).ToList();
+            var Datas = manager.Datas.Where(x => x["HoTen"].ToString().ToLower().Contains(value)).ToList();
             StartCoroutine(ReloadList(Datas));
         }
         else {

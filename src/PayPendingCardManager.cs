@@ -97,7 +97,7 @@ public class PayPendingCardManager : MonoBehaviour {
 		var size = Datas.Count;
 		for (int i = 0; i < size; i++) {
 			// Row n sits at -(40 + yStep * n). offsetMin grows the content by one row per card.
-			list.Add (CreateCard (Datas [i], -(40f + yStep * list.Count), (list.Count < 7) ? true : false));
+			list.Add (CreateCard (Datas [i], -(40f + yStep * list.Count), list.Count < 7));
 			rect.offsetMin -= new Vector2 (0, yStep);
 			yield return new WaitForEndOfFrame ();
 		}

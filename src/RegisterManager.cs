@@ -48,28 +48,28 @@ public class RegisterManager : MonoBehaviour
     {
         if (FullName.text.Length < 1 || Username.text.Length < 1 || Email.text.Length < 1 || Phone.text.Length < 1 || Password.text.Length < 1 || RePassword.text.Length < 1) //Check full
         {
-            DialogManager.ShowAlert("\n" + MsgManager.getAlertMSG("#info_require"), new Action(() =>
+            DialogManager.ShowAlert("\n" + MsgManager.getAlertMSG("#info_require"), () =>
             {
                 Email.text = string.Empty;
-            }), "<color=#009688>OK</color>", null, null, null, null);
+            }, "<color=#009688>OK</color>", null, null, null, null);
             return;
         }
 
         if (!Email.text.Contains("@"))
         {
-            DialogManager.ShowAlert("\n" + MsgManager.getAlertMSG("#email_invalid"), new Action(() =>
+            DialogManager.ShowAlert("\n" + MsgManager.getAlertMSG("#email_invalid"), () =>
             {
                 Email.text = string.Empty;
-            }), "<color=#009688>OK</color>", null, null, null, null);
+            }, "<color=#009688>OK</color>", null, null, null, null);
             return;
         }
         if (Password.text.CompareTo(RePassword.text) != 0)
         {
-            DialogManager.ShowAlert("\n" + MsgManager.getAlertMSG("#confirm_invalid"), new Action(() =>
+            DialogManager.ShowAlert("\n" + MsgManager.getAlertMSG("#confirm_invalid"), () =>
             {
                 Password.text = string.Empty;
                 RePassword.text = string.Empty;
-            }), "<color=#009688>OK</color>", null, null, null, null);
+            }, "<color=#009688>OK</color>", null, null, null, null);
             return;
         }
         StartCoroutine(RegisterProcessing());
@@ -98,7 +98,6 @@ public class RegisterManager : MonoBehaviour
             yield return infoGetter;
 
             //Add is picture url completed
-            GlobalVariable.UserData = JsonMapper.ToObject(infoGetter.text);
             yield return GlobalVariable.UserData = JsonMapper.ToObject(infoGetter.text);
             yield return GlobalVariable.UserData[0]["HinhAnhTV"] = WebServiceURL.ImageSourceURL + GlobalVariable.UserData[0]["HinhAnhTV"];
             yield return GlobalVariable.UserData = GlobalVariable.UserData[0];

@@ -141,7 +141,7 @@ public class RegisteredDealManager : MonoBehaviour
 
     GameObject CreateCard(JsonData Data, Transform parent)
     {
-        GameObject o = (GameObject)Instantiate(Card);
+        GameObject o = Instantiate(Card);
         o.transform.SetParent(parent);
         // Each card is placed at the current content height, so cards stack downward in creation
         // order.

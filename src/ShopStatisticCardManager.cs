@@ -93,7 +93,7 @@ public class ShopStatisticCardManager : MonoBehaviour {
 		for (int i = 0; i < size; i++) {
 			manager.SumFee (Convert.ToInt64(Datas [i] ["Fee"].ToString()));
 			// Rows sit at -(40 + yStep * i), and only the first nine start active.
-			list.Add (CreateCard (Datas [i], -(40 + yStep * i), (i < 9) ? true : false));
+			list.Add (CreateCard (Datas [i], -(40 + yStep * i), i < 9));
 			rect.offsetMin -= new Vector2 (0, yStep);
 		}
 		dialog.Hide ();

@@ -81,7 +81,7 @@ public class StatisticCardManager : MonoBehaviour {
 		for (int i = 0; i < size; i++) {
 			statisticManager.SumFee (Convert.ToInt64(StatisticCardDatas [i] ["Fee"].ToString()));
 			// yStep is 100 here, so rows sit at -50, -150, -250 and so on.
-			list.Add (CreateCard (StatisticCardDatas [i], -(50 + yStep * i), (i < 7) ? true : false));
+			list.Add (CreateCard (StatisticCardDatas [i], -(50 + yStep * i), i < 7));
 			rect.offsetMin -= new Vector2 (0, yStep);
 		}
 	}

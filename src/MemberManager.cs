@@ -49,8 +49,7 @@ public class MemberManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// MemberDatas is null until the new download finishes, so reading Datas during that time
-    /// fails.
+    /// MemberDatas is null until the new download finishes, so Datas is empty during that time.
     /// </summary>
     public void ReLoad() {
         MemberDatas = null;

@@ -36,11 +36,11 @@ public static class GlobalVariable
 
     static GlobalVariable()
     {
-        string temp = PlayerPrefs.GetString("UserData", string.Empty);
-        if (temp != string.Empty)
+        string savedUserData = PlayerPrefs.GetString("UserData", string.Empty);
+        if (savedUserData != string.Empty)
         {
             // Going through the setter here writes the same value back to PlayerPrefs.
-            UserData = JsonMapper.ToObject(temp);
+            UserData = JsonMapper.ToObject(savedUserData);
         }
         // Defaults to "vi" when no language has been saved.
         LanguageCode = PlayerPrefs.GetString("LanguageCode", "vi");
